@@ -13,7 +13,7 @@ namespace Cliente
             servidor.Set_Appserver(args[0], args[1]);
             object datosLogin;
             string error;
-            if (servidor.ProgramLogin(new object[] { args[2] }, out datosLogin, out error) != 0 || !string.IsNullOrEmpty(error))
+            if (servidor.ProgramLogin(new object[] { args[2] }, out datosLogin, out error) != 0)
             {
                 Console.WriteLine(error);
                 return 1;

@@ -56,13 +56,13 @@ namespace KBpDprodBD.Tests
         }
 
         [Fact]
-        public void ProgramLogin_ServidorCaido_DevuelveCeroYElError()
+        public void ProgramLogin_ServidorCaido_DevuelveUnoYElError()
         {
             object datos;
             string error;
             kbp.BuscarFechaServidor();
             host.Close();
-            Assert.Equal(0, Login("ana", out datos, out error));
+            Assert.Equal(1, Login("ana", out datos, out error));
             Assert.Equal(0, datos);
             Assert.False(string.IsNullOrEmpty(error));
         }
