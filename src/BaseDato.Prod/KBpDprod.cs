@@ -12,7 +12,7 @@ namespace KBpDprodBD
     [ComVisible(true)]
     public interface IKBpDprod
     {
-        void Set_Appserver(string valueA, string valueB);
+        void Set_Appserver(string servidor, string puerto);
         int ProgramLogin(object p_data_in, out object p_data_out, out string p_txtError);
         int Generic(object pDataIN, out object pDataOUT);
         DateTime BuscarFechaServidor();
@@ -33,8 +33,8 @@ namespace KBpDprodBD
         private Object g_data_in;
         private Object g_data_out;
         private String g_Txterror;
-        private String g_valueA;
-        private String g_valueB;
+        private String g_servidor;
+        private String g_puerto;
         private String Message = "El tiempo de inactividad ha sido superado, por favor ingrese nuevamente";
 
         #region AppServer Interface
@@ -282,12 +282,12 @@ namespace KBpDprodBD
 
         #region IKBpDprod Members
 
-        public void Set_Appserver(string valueA, string valueB)
+        public void Set_Appserver(string servidor, string puerto)
         {
-            g_valueA = valueA;
-            g_valueB = valueB;
+            g_servidor = servidor;
+            g_puerto = puerto;
 
-            ServiceWrapper<IKBpDprodWCF> sw = new ServiceWrapper<IKBpDprodWCF>(valueA,valueB);
+            ServiceWrapper<IKBpDprodWCF> sw = new ServiceWrapper<IKBpDprodWCF>(servidor,puerto);
             com = sw.Channel;
         }
 
@@ -295,7 +295,7 @@ namespace KBpDprodBD
 
         private void InicializaServer()
         {
-            Set_Appserver(g_valueA, g_valueB);
+            Set_Appserver(g_servidor, g_puerto);
             if (this.ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == 1)
                 throw new COMException(g_Txterror);
         }
