@@ -46,7 +46,7 @@ namespace KBpDprodBD
             object retorna;
             try
             {
-                retorna = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData); ;
+                retorna = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
                 if (retorna == null)
                 {
                     return DBNull.Value;
@@ -60,7 +60,7 @@ namespace KBpDprodBD
             {
                 throw new COMException(oEx.Message);
             }
-            catch (CommunicationException ex)
+            catch (CommunicationException)
             {
                 InicializaServer();
                 retorna = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
@@ -101,7 +101,7 @@ namespace KBpDprodBD
                 Params = "";
 
             object[] prms;
-            if (Params is object[] && !(Params is DBNull))
+            if (Params is object[])
                 prms = (object[])Params;
             else
             {
@@ -159,7 +159,7 @@ namespace KBpDprodBD
             {
                 throw new COMException(oEx.Message);
             }
-            catch (CommunicationException ex)
+            catch (CommunicationException)
             {
                 InicializaServer();
                 return com.AS_DataRequest(ProviderName, datos);
@@ -184,7 +184,7 @@ namespace KBpDprodBD
             {
                 throw new COMException(oEx.Message);
             }
-            catch (CommunicationException ex)
+            catch (CommunicationException)
             {
                 InicializaServer();
                 return com.AS_GetProviderNames();
@@ -209,7 +209,7 @@ namespace KBpDprodBD
             {
                 throw new COMException(oEx.Message);
             }
-            catch (CommunicationException ex)
+            catch (CommunicationException)
             {
                 InicializaServer();
                 return com.AS_GetParams(ProviderName, ref OwnerData);
@@ -234,7 +234,7 @@ namespace KBpDprodBD
             {
                 throw new COMException(oEx.Message);
             }
-            catch (CommunicationException ex)
+            catch (CommunicationException)
             {
                 InicializaServer();
                 return com.AS_RowRequest(ProviderName, Row, RequestType, ref OwnerData);
@@ -335,7 +335,7 @@ namespace KBpDprodBD
 
         public Int32 Generic(object pDataIN, out object pDataOUT)
         {
-            object[] pDataIn; ;
+            object[] pDataIn;
             if (pDataIN is DBNull)
             {
                 pDataIn = new object[1];
@@ -449,8 +449,7 @@ namespace KBpDprodBD
             try
             {
                 object[] objDatosIn = (object[])pDataIN;
-                Int32 iRetorno = com.GenerarRMT(objDatosIn);
-                return iRetorno;
+                return com.GenerarRMT(objDatosIn);
             }
             catch (FaultException oEx)
             {
@@ -509,7 +508,7 @@ namespace KBpDprodBD
             {
                 throw new COMException(oEx.Message);
             }
-            catch (CommunicationException ex)
+            catch (CommunicationException)
             {
                 InicializaServer();
 
@@ -519,7 +518,7 @@ namespace KBpDprodBD
                 pDataOUT = objDatosOut;
                 return iRetorno;
             }
-            catch (TimeoutException ex)
+            catch (TimeoutException)
             {
                 InicializaServer();
 
